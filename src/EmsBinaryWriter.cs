@@ -104,7 +104,7 @@ namespace Ems.Common {
 			int howManyBytes = (howMany-1)/8;
 			howManyBytes++;
 			byte[] bytes = new byte[howManyBytes];
-			b.CopyTo( bytes, 0 );
+			new BitArray( b ) { Length = howMany }.CopyTo( bytes, 0 );
 			// Little endian
 			for( int i=howManyBytes; i>0; --i ) Write( bytes[i-1] );
 		}
