@@ -59,7 +59,7 @@ namespace Ems.Common {
 		/// </summary>
 		public long ProcessEndOfFile() {
 			// Reading the checksum writes the padder byte if needed
-			uint csum = Checksum;
+			_ = Checksum;
 			long p = position;
 			odd = false;
 			position = 0;
