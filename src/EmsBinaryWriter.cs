@@ -113,9 +113,7 @@ namespace Ems.Common {
 		/// Write the given string.
 		/// </summary>
 		public void Write( string s ) {
-			char c;
-			foreach( char cc in s ) {
-				c = cc;
+			foreach( char c in s ) {
 				Write( c );
 			}
 			Write( (byte)0 );
