@@ -4,7 +4,7 @@ namespace Ems.Common {
 	using System.Collections;
 
 	public class EmsBinaryWriter {
-		public const byte reserved=(byte)0;
+		public const byte reserved=0;
 		private uint checksum;
 		private BinaryWriter file;
 		private long position;
@@ -13,7 +13,7 @@ namespace Ems.Common {
 		// This variant supports a duplicate data stream, for failover
 		// purposes.  Needless to say, performance gets worse.
 		private EmsBinaryWriter master, standby;
-		public EmsBinaryWriter( EmsBinaryWriter Master, EmsBinaryWriter Standby ) : this( (Stream)null ) {
+		public EmsBinaryWriter( EmsBinaryWriter Master, EmsBinaryWriter Standby ) : this( null ) {
 			master = Master;
 			standby = Standby;
 		}
@@ -45,7 +45,7 @@ namespace Ems.Common {
 			} else file = null;
 		}
 
-		public EmsBinaryWriter() : this( (Stream)null ) {
+		public EmsBinaryWriter() : this( null ) {
 		}
 
 		public void Close() {
